@@ -1,0 +1,9 @@
+using MySql.Data.MySqlClient;
+
+namespace it.dorsarel.ps.mysql
+{
+    public static class ModuleVariables
+    {
+        public static MySqlConnection DefaultConnection;
+    }
+}
