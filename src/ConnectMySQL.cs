@@ -93,6 +93,7 @@ namespace it.dorsarel.ps.mysql
                     }
 
                     stringBuilder.Append(string.Format("port={0};", Port));
+                    stringBuilder.Append(string.Format("charset={0};", DefaultCharacterSet));
 
                     if (Credential != null)
                     {
