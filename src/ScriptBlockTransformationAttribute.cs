@@ -8,7 +8,7 @@ namespace it.dorsarel.ps.mysql
     {
         protected ScriptBlock RemoveAlias(ScriptBlock scriptBlock)
         {
-            return ScriptBlock.Create(Regex.Replace(scriptBlock.ToString().Replace("$_", "$args[0]"), @"[$][P|p][S|s][I|i][T|t][E|e][M|m]", "$args[0]"));
+            return ScriptBlock.Create(Regex.Replace(scriptBlock.ToString().Replace("$_", "$($args[0])"), @"[$][P|p][S|s][I|i][T|t][E|e][M|m]", "$$($$args[0])"));
         }
 
         protected object RemoveAlias(object inputData)
