@@ -568,10 +568,8 @@ if(!DbDump.SkipDropDatabase)
             
             #line default
             #line hidden
-            // Every event overwrites @saved_* and @old_time_zone, but the restore happens only
-            // once after the last event. It then restores the values captured just before that
-            // event, which are the settings left by the previous event, not the session's
-            // originals.
+            // Each event saves @saved_* and @old_time_zone here and restores them right after its
+            // definition, as the procedure and function blocks do.
             this.Write(";\r\n\r\n/*!50003 SET @saved_cs_client      = @@character_set_client */ ;\r\n/*!50" +
                     "003 SET @saved_cs_results     = @@character_set_results */ ;\r\n/*!50003 SET @saved" +
                     "_col_connection = @@collation_connection */ ;\r\n/*!50003 SET @saved_sql_mode       " +
@@ -616,7 +614,11 @@ if(!DbDump.SkipDropDatabase)
             
             #line default
             #line hidden
-            this.Write("//\r\n\r\nDELIMITER ;\r\n\r\n\r\n");
+            this.Write("//\r\n\r\nDELIMITER ;\r\n\r\n");
+            this.Write("\r\n/*!40103 SET time_zone=@old_time_zone */;\r\n/*!50003 SET sql_mode              =" +
+                    " @saved_sql_mode */ ;\r\n/*!50003 SET character_set_client  = @saved_cs_client */ ;" +
+                    "\r\n/*!50003 SET character_set_results = @saved_cs_results */ ;\r\n/*!50003 SET colla" +
+                    "tion_connection  = @saved_col_connection */ ;\r\n\r\n");
             
             #line 186 "C:\Projects\cs-powershell\MySqlCmdLet\Scripting\MySqlDatabaseDumpScript.tt"
 }}
@@ -624,13 +626,6 @@ if(!DbDump.SkipDropDatabase)
             
             #line default
             #line hidden
-            // This restore is written even when SkipEvent is set or no events exist. Then
-            // @old_time_zone and @saved_* were never set in this section, and the server is left
-            // to assign whatever those variables hold at that point.
-            this.Write("\r\n/*!40103 SET time_zone=@old_time_zone */;\r\n/*!50003 SET sql_mode              =" +
-                    " @saved_sql_mode */ ;\r\n/*!50003 SET character_set_client  = @saved_cs_client */ ;" +
-                    "\r\n/*!50003 SET character_set_results = @saved_cs_results */ ;\r\n/*!50003 SET colla" +
-                    "tion_connection  = @saved_col_connection */ ;\r\n\r\n");
             // Returns everything appended so far. Calling TransformText twice on one instance
             // appends the script a second time.
             return this.GenerationEnvironment.ToString();
