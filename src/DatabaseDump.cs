@@ -289,6 +289,10 @@ namespace it.dorsarel.ps.mysql
                             {
                                 data = $"{((double)(row.ItemArray[column])).ToString(CultureInfo.GetCultureInfo("en-US"))}";
                             }
+                            else if (columnType == typeof(DateTime))
+                            {
+                                data = $"'{((DateTime)(row.ItemArray[column])).ToString("yyyy-MM-dd HH:mm:ss.FFFFFF", CultureInfo.InvariantCulture)}'";
+                            }
                             else if (columnType == typeof(byte[]))
                             {
                                 data = $"0x{BitConverter.ToString((byte[])(row.ItemArray[column])).Replace("-", String.Empty)}";
