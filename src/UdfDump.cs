@@ -45,19 +45,19 @@ namespace it.dorsarel.ps.mysql
                     {
                         case 0:
                             //String
-                            this.CreateUdfStatements.Add(new UDFStatement(dataSet.Tables[0].Rows[i][0].ToString(), $"CREATE FUNCTION {dataSet.Tables[0].Rows[i][0].ToString()} RETURNS STRING SONAME `{dataSet.Tables[0].Rows[i][2].ToString()}`"));
+                            this.CreateUdfStatements.Add(new UDFStatement(dataSet.Tables[0].Rows[i][0].ToString(), $"CREATE FUNCTION {dataSet.Tables[0].Rows[i][0].ToString()} RETURNS STRING SONAME '{MySqlHelper.EscapeString(dataSet.Tables[0].Rows[i][2].ToString())}'"));
                             break;
                         case 1:
                             //Real                        
-                            this.CreateUdfStatements.Add(new UDFStatement(dataSet.Tables[0].Rows[i][0].ToString(), $"CREATE FUNCTION {dataSet.Tables[0].Rows[i][0].ToString()} RETURNS REAL SONAME `{dataSet.Tables[0].Rows[i][2].ToString()}`"));
+                            this.CreateUdfStatements.Add(new UDFStatement(dataSet.Tables[0].Rows[i][0].ToString(), $"CREATE FUNCTION {dataSet.Tables[0].Rows[i][0].ToString()} RETURNS REAL SONAME '{MySqlHelper.EscapeString(dataSet.Tables[0].Rows[i][2].ToString())}'"));
                             break;
                         case 2:
                             // Integer
-                            this.CreateUdfStatements.Add(new UDFStatement(dataSet.Tables[0].Rows[i][0].ToString(), $"CREATE FUNCTION {dataSet.Tables[0].Rows[i][0].ToString()} RETURNS INTEGER SONAME `{dataSet.Tables[0].Rows[i][2].ToString()}`"));
+                            this.CreateUdfStatements.Add(new UDFStatement(dataSet.Tables[0].Rows[i][0].ToString(), $"CREATE FUNCTION {dataSet.Tables[0].Rows[i][0].ToString()} RETURNS INTEGER SONAME '{MySqlHelper.EscapeString(dataSet.Tables[0].Rows[i][2].ToString())}'"));
                             break;
                         case 3:
                             // Decimal
-                            this.CreateUdfStatements.Add(new UDFStatement(dataSet.Tables[0].Rows[i][0].ToString(), $"CREATE FUNCTION {dataSet.Tables[0].Rows[i][0].ToString()} RETURNS DECIMAL SONAME `{dataSet.Tables[0].Rows[i][2].ToString()}`"));
+                            this.CreateUdfStatements.Add(new UDFStatement(dataSet.Tables[0].Rows[i][0].ToString(), $"CREATE FUNCTION {dataSet.Tables[0].Rows[i][0].ToString()} RETURNS DECIMAL SONAME '{MySqlHelper.EscapeString(dataSet.Tables[0].Rows[i][2].ToString())}'"));
                             break;
                         default:
                             // Unknown
