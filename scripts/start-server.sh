@@ -25,6 +25,7 @@ for _ in $(seq 60); do
   mariadb-admin --socket="$data/mysqld.sock" -u root ping >/dev/null 2>&1 && break
   sleep 1
 done
+mariadb-admin --socket="$data/mysqld.sock" -u root ping >/dev/null 2>&1 || { cat "$data/error.log"; exit 1; }
 
 # Anonymous accounts shadow a 'user'@'%' login from localhost, and MariaDB's PUBLIC role row,
 # which a MySQL server does not have, is refused by SHOW CREATE USER in a grant dump.
