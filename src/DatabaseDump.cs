@@ -303,7 +303,11 @@ namespace it.dorsarel.ps.mysql
                             }
                         }
 
-                        if (column == 0)
+                        if (column == 0 && dataSet.Tables[0].Columns.Count == 1)
+                        {
+                            currentRowContent.Append($"({data})");
+                        }
+                        else if (column == 0)
                         {
                             currentRowContent.Append($"({data},");
                         }
