@@ -55,7 +55,7 @@ namespace it.dorsarel.ps.mysql
                             // Integer
                             this.CreateUdfStatements.Add(new UDFStatement(dataSet.Tables[0].Rows[i][0].ToString(), $"CREATE FUNCTION {dataSet.Tables[0].Rows[i][0].ToString()} RETURNS INTEGER SONAME '{MySqlHelper.EscapeString(dataSet.Tables[0].Rows[i][2].ToString())}'"));
                             break;
-                        case 3:
+                        case 4:
                             // Decimal
                             this.CreateUdfStatements.Add(new UDFStatement(dataSet.Tables[0].Rows[i][0].ToString(), $"CREATE FUNCTION {dataSet.Tables[0].Rows[i][0].ToString()} RETURNS DECIMAL SONAME '{MySqlHelper.EscapeString(dataSet.Tables[0].Rows[i][2].ToString())}'"));
                             break;

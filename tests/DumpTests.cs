@@ -102,17 +102,25 @@ namespace it.dorsarel.ps.mysql.Tests
         public void UdfDumpWritesStatementsThatTheServerParses()
         {
             using var session = new PowerShellSession();
-            session.RunSql(Plain + "DELETE FROM mysql.func;\nINSERT INTO mysql.func VALUES ('udf_hello', 0, 'udf_hello.so', 'function');\n");
+            session.RunSql(Plain + "DELETE FROM mysql.func;\nINSERT INTO mysql.func VALUES ('udf_hello', 0, 'udf_hello.so', 'function'), " +
+                "('udf_int', 2, 'udf_int.so', 'function'), ('udf_dec', 4, 'udf_dec.so', 'function');\n");
             try
             {
                 var lines = session.RunConnected("New-MySqlDatabaseDump -Database plain -IncludeUdf -SkipScriptFooter") [0].Split('\n');
                 Assert.Contains("DROP FUNCTION IF EXISTS udf_hello;", lines.Select(l => l.TrimEnd('\r')));
-                string create = lines.Single(l => l.StartsWith("CREATE FUNCTION")).TrimEnd('\r', ';');
+                string create = lines.Single(l => l.StartsWith("CREATE FUNCTION udf_hello")).TrimEnd('\r', ';');
 
                 session.Run($"$null = {PowerShellSession.Connect}\nInvoke-MySqlQuery -Query \"{create}\"");
                 // The server parsed it and only lacks the library.
                 Assert.Contains("udf_hello.so", Assert.Single(session.Errors).Exception.Message);
                 Assert.DoesNotContain("syntax", session.Errors[0].Exception.Message);
+
+                // A connection that reads the tinyint ret as a number tells INTEGER from DECIMAL.
+                string numeric = session.Run("$null = Connect-MySqlServer -ConnectionString \"server=$env:MYSQL_HOST;port=$env:MYSQL_PORT;" +
+                    "user id=$env:MYSQL_USER;password=$env:MYSQL_PASSWORD;treattinyasboolean=false\"\nNew-MySqlDatabaseDump -Database plain -IncludeUdf")[0];
+                Assert.Empty(session.Errors);
+                Assert.Contains("CREATE FUNCTION udf_int RETURNS INTEGER SONAME 'udf_int.so';", numeric);
+                Assert.Contains("CREATE FUNCTION udf_dec RETURNS DECIMAL SONAME 'udf_dec.so';", numeric);
             }
             finally
             {
