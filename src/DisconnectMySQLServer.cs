@@ -11,7 +11,7 @@ namespace it.dorsarel.ps.mysql
     {
         [Parameter(Mandatory = false, ValueFromPipeline = true, Position = 0)]
         public MySqlConnection Connection { get; set; }
-        protected override void BeginProcessing()
+        protected override void ProcessRecord()
         {
             try
             {

@@ -135,6 +135,8 @@ namespace it.dorsarel.ps.mysql
 
         protected override void ProcessRecord()
         {
+            SelectConnection();
+
             // Without -AllType, Type must be given; a null array here throws on Length.
             ItemType[] types = default;
 
@@ -163,10 +165,8 @@ namespace it.dorsarel.ps.mysql
             }
         }
 
-        protected override void BeginProcessing()
+        private void SelectConnection()
         {
-            base.BeginProcessing();
-
             // A piped or explicit connection takes priority over the module default.
             if (Connection != null)
             {

@@ -30,10 +30,8 @@ namespace it.dorsarel.ps.mysql
 
         [Parameter(ValueFromPipeline = true)]
         public object InputObject { get; set; }
-        protected override void BeginProcessing()
+        private void SelectConnection()
         {
-            base.BeginProcessing();
-
             if (Connection != null)
             {
                 internalConnection = Connection;
@@ -58,10 +56,18 @@ namespace it.dorsarel.ps.mysql
         }
         protected override void ProcessRecord()
         {
+            SelectConnection();
+
             /*connection not opened*/
             if (internalConnection.State == ConnectionState.Closed)
             {
-                WriteObject(internalConnection);
+                ErrorRecord closedRecord = new ErrorRecord(
+                    exception: new InvalidOperationException("Connection is closed"),
+                    errorId: "MySqlConnectionClosed",
+                    errorCategory: ErrorCategory.ResourceUnavailable,
+                    targetObject: internalConnection
+                );
+                WriteError(closedRecord);
                 return;
             }
 

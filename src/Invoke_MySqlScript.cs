@@ -8,7 +8,7 @@ namespace it.dorsarel.ps.mysql
     /// Executes whole SQL script files in order on the chosen connection.
     /// </summary>
     [Cmdlet(VerbsLifecycle.Invoke, "MySqlScript")]
-    public class Invoke_MySqlScript : Cmdlet
+    public class Invoke_MySqlScript : PSCmdlet
     {
         [Parameter(Mandatory = false, Position = 0, ValueFromPipeline = true)]
         public MySqlConnection Connection;
@@ -18,10 +18,8 @@ namespace it.dorsarel.ps.mysql
 
         MySqlConnection internalConnection;
 
-        protected override void BeginProcessing()
+        private void SelectConnection()
         {
-            base.BeginProcessing();
-
             if (Connection != null)
             {
                 internalConnection = Connection;
@@ -48,6 +46,7 @@ namespace it.dorsarel.ps.mysql
         protected override void ProcessRecord()
         {
             base.ProcessRecord();
+            SelectConnection();
 
             MySqlScript mySQLScript = null;
 
@@ -63,7 +62,7 @@ namespace it.dorsarel.ps.mysql
                     // contain several statements.
                     mySQLScript = new MySqlScript(
                         connection: internalConnection,
-                        query: File.ReadAllText(file)
+                        query: File.ReadAllText(GetUnresolvedProviderPathFromPSPath(file))
                     );
                     mySQLScript.Execute();
                 }

@@ -188,7 +188,7 @@ namespace it.dorsarel.ps.mysql
             }
         }
 
-        protected override void BeginProcessing()
+        private void SelectConnection()
         {
             if (Connection != null)
             {
@@ -215,6 +215,8 @@ namespace it.dorsarel.ps.mysql
         /// </summary>
         protected override void ProcessRecord()
         {
+            SelectConnection();
+
             try
             {
                 //Flush logs

@@ -32,12 +32,15 @@ namespace it.dorsarel.ps.mysql.Tests
         }
 
         [Fact]
-        public void InvokeMySqlQueryWithoutAConnectionStops()
+        public void InvokeMySqlQueryWithoutAnOpenConnectionRunsNothing()
         {
             using var session = new PowerShellSession();
 
             var errorId = session.Run("try { Invoke-MySqlQuery -Query 'SELECT 1' } catch { $_.FullyQualifiedErrorId }");
             Assert.Equal("MySqlDisconnectionException,it.dorsarel.ps.mysql.InvokeMySQLStatement", Assert.Single(errorId));
+
+            Assert.Empty(session.Run($"$closed = {PowerShellSession.Connect}\n$closed.Close()\nInvoke-MySqlQuery -Query 'SELECT 1'"));
+            Assert.Equal("MySqlConnectionClosed,it.dorsarel.ps.mysql.InvokeMySQLStatement", Assert.Single(session.Errors).FullyQualifiedErrorId);
         }
 
         [Fact]
@@ -51,7 +54,9 @@ namespace it.dorsarel.ps.mysql.Tests
                 "DELIMITER //\nCREATE PROCEDURE fill(k INT)\nBEGIN\n  INSERT INTO n VALUES (k);\n  INSERT INTO n VALUES (k + 1);\nEND//\nDELIMITER ;\n");
             File.WriteAllText(second, "CALL script_test.fill(5);\n");
 
-            var output = session.RunConnected($"Invoke-MySqlScript -Path '{first}', '{second}'\n" +
+            // The second path is relative to PowerShell's location, not to the process directory.
+            var output = session.RunConnected($"Set-Location '{Path.GetDirectoryName(second)}'\n" +
+                $"Invoke-MySqlScript -Path '{first}', '{Path.GetFileName(second)}'\n" +
                 "(Invoke-MySqlQuery -Query 'SELECT SUM(v) FROM script_test.n').Rows[0][0]\n" +
                 "Invoke-MySqlQuery -Query 'DROP DATABASE script_test'");
 
