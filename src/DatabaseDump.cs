@@ -67,8 +67,13 @@ namespace it.dorsarel.ps.mysql
             this.logException = logException;
 
             MySQLQuery.SQLQuery(this.currentConnection, "SET TIME_ZONE='+00:00'");
-            MySQLQuery.SQLQuery(this.currentConnection, $"USE {this.DatabaseName}");
+            MySQLQuery.SQLQuery(this.currentConnection, $"USE {QuoteName(this.DatabaseName)}");
         }
+        /// <summary>
+        /// Quotes a name as an identifier: backticks are doubled, e.g. a`b becomes `a``b`.
+        /// </summary>
+        public static string QuoteName(string name) => "`" + name.Replace("`", "``") + "`";
+
         private void DumpTables()
         {
             String[] names = DatabaseObjectNames.GetNames(this.currentConnection, $"SELECT TABLE_NAME FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_SCHEMA='{MySqlHelper.EscapeString(DatabaseName)}' AND TABLE_TYPE ='BASE TABLE'", DatabaseObjectNames.ObjectNameKind.table);
@@ -101,7 +106,7 @@ namespace it.dorsarel.ps.mysql
             {
                 try
                 {
-                    this.ViewStatements.Add(new CreateViewStatement(this.currentConnection, view[i], $"SHOW CREATE VIEW {DatabaseName}.{view[i]}"));
+                    this.ViewStatements.Add(new CreateViewStatement(this.currentConnection, view[i], $"SHOW CREATE VIEW {QuoteName(DatabaseName)}.{QuoteName(view[i])}"));
                 }
                 catch (Exception ex)
                 {
@@ -120,7 +125,7 @@ namespace it.dorsarel.ps.mysql
             {
                 try
                 {
-                    this.ProcedureStatements.Add(new CreateRoutineStatement(this.currentConnection, procedures[i], $"SHOW CREATE PROCEDURE {DatabaseName}.{procedures[i]}"));
+                    this.ProcedureStatements.Add(new CreateRoutineStatement(this.currentConnection, procedures[i], $"SHOW CREATE PROCEDURE {QuoteName(DatabaseName)}.{QuoteName(procedures[i])}"));
                 }
                 catch (Exception ex)
                 {
@@ -139,7 +144,7 @@ namespace it.dorsarel.ps.mysql
             {
                 try
                 {
-                    this.FunctionStatements.Add(new CreateRoutineStatement(this.currentConnection, functions[i], $"SHOW CREATE FUNCTION {DatabaseName}.{functions[i]}"));
+                    this.FunctionStatements.Add(new CreateRoutineStatement(this.currentConnection, functions[i], $"SHOW CREATE FUNCTION {QuoteName(DatabaseName)}.{QuoteName(functions[i])}"));
                 }
                 catch (Exception ex)
                 {
@@ -152,13 +157,13 @@ namespace it.dorsarel.ps.mysql
         }
         private void DumpEvents()
         {
-            String[] events = DatabaseObjectNames.GetNames(this.currentConnection, $"SHOW EVENTS FROM {DatabaseName}", DatabaseObjectNames.ObjectNameKind.method);
+            String[] events = DatabaseObjectNames.GetNames(this.currentConnection, $"SHOW EVENTS FROM {QuoteName(DatabaseName)}", DatabaseObjectNames.ObjectNameKind.method);
 
             for (int i = 0; i < events.Length; i++)
             {
                 try
                 {
-                    this.EventStatements.Add(new CreateEventStatement(this.currentConnection, events[i], $"SHOW CREATE EVENT {DatabaseName}.{events[i]}"));
+                    this.EventStatements.Add(new CreateEventStatement(this.currentConnection, events[i], $"SHOW CREATE EVENT {QuoteName(DatabaseName)}.{QuoteName(events[i])}"));
                 }
                 catch (Exception ex)
                 {
@@ -178,7 +183,7 @@ namespace it.dorsarel.ps.mysql
             {
                 try
                 {
-                    this.TriggerStatements.Add(new CreateRoutineStatement(this.currentConnection, triggers[i], $"SHOW CREATE TRIGGER {DatabaseName}.{triggers[i]}"));
+                    this.TriggerStatements.Add(new CreateRoutineStatement(this.currentConnection, triggers[i], $"SHOW CREATE TRIGGER {QuoteName(DatabaseName)}.{QuoteName(triggers[i])}"));
                 }
                 catch (Exception ex)
                 {
@@ -251,7 +256,7 @@ namespace it.dorsarel.ps.mysql
             public TableContent(MySqlConnection connection, string databaseName, string tableName)
             {
                 this.TableName = tableName;
-                DataSet dataSet = MySQLQuery.SQLQuery(connection, $"SELECT * FROM {databaseName}.{tableName}");
+                DataSet dataSet = MySQLQuery.SQLQuery(connection, $"SELECT * FROM {QuoteName(databaseName)}.{QuoteName(tableName)}");
 
                 if (dataSet.Tables[0].Rows.Count == 0)
                 {
@@ -259,7 +264,7 @@ namespace it.dorsarel.ps.mysql
                     return;
                 }
 
-                InsertContent.Append($"INSERT INTO {tableName} VALUES ");
+                InsertContent.Append($"INSERT INTO {QuoteName(tableName)} VALUES ");
                 int rowCounter = 0;
                 foreach (DataRow row in dataSet.Tables[0].Rows)
                 {
@@ -295,7 +300,7 @@ namespace it.dorsarel.ps.mysql
                             }
                             else if (columnType == typeof(byte[]))
                             {
-                                data = $"0x{BitConverter.ToString((byte[])(row.ItemArray[column])).Replace("-", String.Empty)}";
+                                data = $"X'{BitConverter.ToString((byte[])(row.ItemArray[column])).Replace("-", String.Empty)}'";
                             }
                             else
                             {
@@ -348,7 +353,7 @@ namespace it.dorsarel.ps.mysql
 
                 if (!skipTable)
                 {
-                    this.CreateStatement = new CreateStatement(currentConnection, tableName, $"SHOW CREATE TABLE {databaseName}.{tableName}", 1);
+                    this.CreateStatement = new CreateStatement(currentConnection, tableName, $"SHOW CREATE TABLE {QuoteName(databaseName)}.{QuoteName(tableName)}", 1);
                 }
 
                 if (!skipData)
@@ -362,7 +367,7 @@ namespace it.dorsarel.ps.mysql
 
                     foreach (var trigger in triggers)
                     {
-                        this.Triggers.Add(new CreateRoutineStatement(currentConnection, trigger, $"SHOW CREATE TRIGGER {databaseName}.{trigger}"));
+                        this.Triggers.Add(new CreateRoutineStatement(currentConnection, trigger, $"SHOW CREATE TRIGGER {QuoteName(databaseName)}.{QuoteName(trigger)}"));
                     }
                 }
             }

@@ -45,19 +45,17 @@ if(!DbDump.SkipDropDatabase)
             
             #line default
             #line hidden
-            // The database name is written as given, with no quoting or escaping. A name needing
-            // backticks yields invalid SQL.
             this.Write("\r\nDROP DATABASE IF EXISTS ");
             
             #line 13 "C:\Projects\cs-powershell\MySqlCmdLet\Scripting\MySqlDatabaseDumpScript.tt"
-            this.Write(this.ToStringHelper.ToStringWithCulture(DbDump.DatabaseName));
+            this.Write(this.ToStringHelper.ToStringWithCulture(DatabaseDump.QuoteName(DbDump.DatabaseName)));
             
             #line default
             #line hidden
             this.Write("; \r\nCREATE DATABASE /*!32312 IF NOT EXISTS*/ ");
             
             #line 14 "C:\Projects\cs-powershell\MySqlCmdLet\Scripting\MySqlDatabaseDumpScript.tt"
-            this.Write(this.ToStringHelper.ToStringWithCulture(DbDump.DatabaseName));
+            this.Write(this.ToStringHelper.ToStringWithCulture(DatabaseDump.QuoteName(DbDump.DatabaseName)));
             
             #line default
             #line hidden
@@ -74,7 +72,7 @@ if(!DbDump.SkipDropDatabase)
             this.Write("\r\n\r\nUSE ");
             
             #line 20 "C:\Projects\cs-powershell\MySqlCmdLet\Scripting\MySqlDatabaseDumpScript.tt"
-            this.Write(this.ToStringHelper.ToStringWithCulture(DbDump.DatabaseName));
+            this.Write(this.ToStringHelper.ToStringWithCulture(DatabaseDump.QuoteName(DbDump.DatabaseName)));
             
             #line default
             #line hidden
@@ -109,7 +107,7 @@ if(!DbDump.SkipDropDatabase)
             this.Write("\r\nDROP TABLE IF EXISTS ");
             
             #line 25 "C:\Projects\cs-powershell\MySqlCmdLet\Scripting\MySqlDatabaseDumpScript.tt"
-            this.Write(this.ToStringHelper.ToStringWithCulture(t.TableName));
+            this.Write(this.ToStringHelper.ToStringWithCulture(DatabaseDump.QuoteName(t.TableName)));
             
             #line default
             #line hidden
@@ -159,14 +157,14 @@ if(!DbDump.SkipDropDatabase)
             this.Write("\'\r\n-- \r\n\r\nLOCK TABLES ");
             
             #line 41 "C:\Projects\cs-powershell\MySqlCmdLet\Scripting\MySqlDatabaseDumpScript.tt"
-            this.Write(this.ToStringHelper.ToStringWithCulture(t.TableName));
+            this.Write(this.ToStringHelper.ToStringWithCulture(DatabaseDump.QuoteName(t.TableName)));
             
             #line default
             #line hidden
             this.Write(" WRITE;\r\n/*!40000 ALTER TABLE ");
             
             #line 42 "C:\Projects\cs-powershell\MySqlCmdLet\Scripting\MySqlDatabaseDumpScript.tt"
-            this.Write(this.ToStringHelper.ToStringWithCulture(t.TableName));
+            this.Write(this.ToStringHelper.ToStringWithCulture(DatabaseDump.QuoteName(t.TableName)));
             
             #line default
             #line hidden
@@ -182,7 +180,7 @@ if(!DbDump.SkipDropDatabase)
             this.Write(";\r\n\r\n/*!40000 ALTER TABLE ");
             
             #line 46 "C:\Projects\cs-powershell\MySqlCmdLet\Scripting\MySqlDatabaseDumpScript.tt"
-            this.Write(this.ToStringHelper.ToStringWithCulture(t.TableName));
+            this.Write(this.ToStringHelper.ToStringWithCulture(DatabaseDump.QuoteName(t.TableName)));
             
             #line default
             #line hidden
@@ -312,7 +310,7 @@ if(!DbDump.SkipDropDatabase)
             this.Write("/*!50001 DROP VIEW IF EXISTS ");
             
             #line 82 "C:\Projects\cs-powershell\MySqlCmdLet\Scripting\MySqlDatabaseDumpScript.tt"
-            this.Write(this.ToStringHelper.ToStringWithCulture(v.Name));
+            this.Write(this.ToStringHelper.ToStringWithCulture(DatabaseDump.QuoteName(v.Name)));
             
             #line default
             #line hidden
@@ -383,7 +381,7 @@ if(!DbDump.SkipDropDatabase)
             this.Write("DROP PROCEDURE IF EXISTS ");
             
             #line 106 "C:\Projects\cs-powershell\MySqlCmdLet\Scripting\MySqlDatabaseDumpScript.tt"
-            this.Write(this.ToStringHelper.ToStringWithCulture(p.Name));
+            this.Write(this.ToStringHelper.ToStringWithCulture(DatabaseDump.QuoteName(p.Name)));
             
             #line default
             #line hidden
@@ -470,7 +468,7 @@ if(!DbDump.SkipDropDatabase)
             this.Write("DROP FUNCTION IF EXISTS ");
             
             #line 135 "C:\Projects\cs-powershell\MySqlCmdLet\Scripting\MySqlDatabaseDumpScript.tt"
-            this.Write(this.ToStringHelper.ToStringWithCulture(f.Name));
+            this.Write(this.ToStringHelper.ToStringWithCulture(DatabaseDump.QuoteName(f.Name)));
             
             #line default
             #line hidden
@@ -557,7 +555,7 @@ if(!DbDump.SkipDropDatabase)
             this.Write("DROP EVENT IF EXISTS ");
             
             #line 163 "C:\Projects\cs-powershell\MySqlCmdLet\Scripting\MySqlDatabaseDumpScript.tt"
-            this.Write(this.ToStringHelper.ToStringWithCulture(l.Name));
+            this.Write(this.ToStringHelper.ToStringWithCulture(DatabaseDump.QuoteName(l.Name)));
             
             #line default
             #line hidden

@@ -10,7 +10,9 @@ namespace it.dorsarel.ps.mysql.Tests
             "DROP DATABASE IF EXISTS plain; CREATE DATABASE plain; USE plain;\n" +
             "CREATE TABLE t (a INT, d DATE, n VARCHAR(20));\n" +
             "INSERT INTO t VALUES (1, '2020-02-03', 'Zoe'), (2, NULL, 'x');\n" +
-            "CREATE TABLE single (a INT);\nINSERT INTO single VALUES (1), (2);\n";
+            "CREATE TABLE single (a INT);\nINSERT INTO single VALUES (1), (2);\n" +
+            "DROP DATABASE IF EXISTS `odd-db`; CREATE DATABASE `odd-db`;\n" +
+            "CREATE TABLE `odd-db`.`order items` (b VARBINARY(4));\nINSERT INTO `odd-db`.`order items` VALUES (''), (0x01);\n";
 
         internal const string Shop =
             "DROP DATABASE IF EXISTS shop; CREATE DATABASE shop; USE shop;\n" +
@@ -28,6 +30,7 @@ namespace it.dorsarel.ps.mysql.Tests
 
         private const string Snapshot =
             "Invoke-MySqlQuery -Query 'SELECT a, DATE_FORMAT(d, ''%Y-%m-%d''), n FROM plain.t ORDER BY a', 'SELECT a FROM plain.single ORDER BY a', " +
+            "'SELECT HEX(b) FROM `odd-db`.`order items` ORDER BY b', " +
             "'SELECT id, DATE_FORMAT(joined, ''%Y-%m-%d %H:%i:%s.%f''), balance, HEX(photo), HEX(name) FROM shop.customer ORDER BY id', " +
             "'SELECT * FROM shop.rich', 'SELECT shop.twice(4)', " +
             "'SELECT TRIGGER_NAME FROM information_schema.TRIGGERS WHERE TRIGGER_SCHEMA = ''shop''', " +
@@ -43,15 +46,15 @@ namespace it.dorsarel.ps.mysql.Tests
             var before = session.RunConnected(Snapshot);
             Assert.Equal(new[]
             {
-                "1|2020-02-03|Zoe", "2||x", "1", "2",
+                "1|2020-02-03|Zoe", "2||x", "1", "2", "", "01",
                 "1|2024-05-06 07:08:09.250000|12.50|00FF10|5A6FEB204F2748617261", "2|2024-05-06 07:08:09.000000|||62",
                 "1|Zoë O'Hara", "8", "customer_bi", "count_customers", "twice", "cleanup", "cleanup2",
             }, before);
 
             string plainFile = Path.GetTempFileName(), shopFile = Path.GetTempFileName();
-            session.RunConnected($"New-MySqlDatabaseDump -Database plain | Set-Content '{plainFile}'\n" +
+            session.RunConnected($"New-MySqlDatabaseDump -Database plain, 'odd-db' | Set-Content '{plainFile}'\n" +
                 $"New-MySqlDatabaseDump -Database shop | Set-Content '{shopFile}'\n" +
-                "Invoke-MySqlQuery -Query 'DROP DATABASE plain', 'DROP DATABASE shop'");
+                "Invoke-MySqlQuery -Query 'DROP DATABASE plain', 'DROP DATABASE shop', 'DROP DATABASE `odd-db`'");
             Assert.Empty(session.RunConnected("Invoke-MySqlQuery -Query \"SHOW DATABASES LIKE 'shop'\" | ForEach-Object { $_.Rows }"));
 
             session.RunConnected($"Invoke-MySqlScript -Path '{plainFile}', '{shopFile}'");
@@ -68,7 +71,7 @@ namespace it.dorsarel.ps.mysql.Tests
 
             string table = string.Join("\n", session.RunConnected("New-MySqlDatabaseDump -Database shop -Table customer"));
             Assert.Contains("CREATE TABLE `customer`", table);
-            Assert.Contains("INSERT INTO customer VALUES", table);
+            Assert.Contains("INSERT INTO `customer` VALUES", table);
             Assert.DoesNotContain("CREATE TABLE `empty1`", table);
 
             string onlyView = string.Join("\n", session.RunConnected("New-MySqlDatabaseDump -Database shop -OnlyView -SkipScriptHeader -SkipScriptFooter"));
