@@ -298,6 +298,12 @@ namespace it.dorsarel.ps.mysql
                             {
                                 data = $"'{((DateTime)(row.ItemArray[column])).ToString("yyyy-MM-dd HH:mm:ss.FFFFFF", CultureInfo.InvariantCulture)}'";
                             }
+                            else if (columnType == typeof(TimeSpan))
+                            {
+                                // TIME runs past 24 hours: written as hours, not .NET's d.hh:mm:ss.
+                                TimeSpan time = (TimeSpan)(row.ItemArray[column]);
+                                data = $"'{(time < TimeSpan.Zero ? "-" : "")}{(long)Math.Abs(time.TotalHours)}:{time:mm\\:ss\\.ffffff}'";
+                            }
                             else if (columnType == typeof(byte[]))
                             {
                                 data = $"X'{BitConverter.ToString((byte[])(row.ItemArray[column])).Replace("-", String.Empty)}'";

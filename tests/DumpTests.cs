@@ -8,8 +8,8 @@ namespace it.dorsarel.ps.mysql.Tests
     {
         internal const string Plain =
             "DROP DATABASE IF EXISTS plain; CREATE DATABASE plain; USE plain;\n" +
-            "CREATE TABLE t (a INT, d DATE, n VARCHAR(20));\n" +
-            "INSERT INTO t VALUES (1, '2020-02-03', 'Zoe'), (2, NULL, 'x');\n" +
+            "CREATE TABLE t (a INT, d DATE, n VARCHAR(20), tm TIME);\n" +
+            "INSERT INTO t VALUES (1, '2020-02-03', 'Zoe', '26:03:04'), (2, NULL, 'x', '-01:00:00');\n" +
             "CREATE TABLE single (a INT);\nINSERT INTO single VALUES (1), (2);\n" +
             "DROP DATABASE IF EXISTS `odd-db`; CREATE DATABASE `odd-db`;\n" +
             "CREATE TABLE `odd-db`.`order items` (b VARBINARY(4));\nINSERT INTO `odd-db`.`order items` VALUES (''), (0x01);\n";
@@ -29,7 +29,7 @@ namespace it.dorsarel.ps.mysql.Tests
             "CREATE EVENT cleanup2 ON SCHEDULE EVERY 2 DAY DO DELETE FROM empty2;\n";
 
         private const string Snapshot =
-            "Invoke-MySqlQuery -Query 'SELECT a, DATE_FORMAT(d, ''%Y-%m-%d''), n FROM plain.t ORDER BY a', 'SELECT a FROM plain.single ORDER BY a', " +
+            "Invoke-MySqlQuery -Query 'SELECT a, DATE_FORMAT(d, ''%Y-%m-%d''), n, CAST(tm AS CHAR) FROM plain.t ORDER BY a', 'SELECT a FROM plain.single ORDER BY a', " +
             "'SELECT HEX(b) FROM `odd-db`.`order items` ORDER BY b', " +
             "'SELECT id, DATE_FORMAT(joined, ''%Y-%m-%d %H:%i:%s.%f''), balance, HEX(photo), HEX(name) FROM shop.customer ORDER BY id', " +
             "'SELECT * FROM shop.rich', 'SELECT shop.twice(4)', " +
@@ -46,7 +46,7 @@ namespace it.dorsarel.ps.mysql.Tests
             var before = session.RunConnected(Snapshot);
             Assert.Equal(new[]
             {
-                "1|2020-02-03|Zoe", "2||x", "1", "2", "", "01",
+                "1|2020-02-03|Zoe|26:03:04", "2||x|-01:00:00", "1", "2", "", "01",
                 "1|2024-05-06 07:08:09.250000|12.50|00FF10|5A6FEB204F2748617261", "2|2024-05-06 07:08:09.000000|||62",
                 "1|Zoë O'Hara", "8", "customer_bi", "count_customers", "twice", "cleanup", "cleanup2",
             }, before);
