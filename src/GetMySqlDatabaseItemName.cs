@@ -36,7 +36,7 @@ namespace it.dorsarel.ps.mysql
         /// <summary>
         /// Used where the name is an identifier: backticks are doubled, e.g. a`b becomes `a``b`.
         /// </summary>
-        private string QuotedDatabaseName => "`" + (DatabaseName ?? string.Empty).Replace("`", "``") + "`";
+        private string QuotedDatabaseName => DatabaseDump.QuoteName(DatabaseName ?? string.Empty);
 
         private void WriteNames(string[] names, ItemType type)
         {
