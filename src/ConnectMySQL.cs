@@ -52,6 +52,8 @@ namespace it.dorsarel.ps.mysql
         /// </summary>
         protected override void BeginProcessing()
         {
+            MySqlConnection connection = null;
+
             try
             {
                 string connectionString = string.Empty;
@@ -122,16 +124,20 @@ namespace it.dorsarel.ps.mysql
                     stringBuilder.Clear();
                 }
 
-                // Any previous default connection is replaced without being closed here.
-                ModuleVariables.DefaultConnection = new MySqlConnection(connectionString);
-                ModuleVariables.DefaultConnection.Open();
+                // Any previous default connection is replaced, without being closed here, once the
+                // new one has opened.
+                connection = new MySqlConnection(connectionString);
+                connection.Open();
+                ModuleVariables.DefaultConnection = connection;
 
                 WriteObject(ModuleVariables.DefaultConnection);
             }
             catch (System.Exception ex)
             {
-                // The target is the new connection if it was created before Open failed.
-                ErrorRecord e = new ErrorRecord(ex, "MySqlConnectionException", ErrorCategory.ResourceUnavailable, ModuleVariables.DefaultConnection);
+                // The target is the new connection if it was created before Open failed; the
+                // default connection stays as it was.
+                connection?.Dispose();
+                ErrorRecord e = new ErrorRecord(ex, "MySqlConnectionException", ErrorCategory.ResourceUnavailable, connection);
                 ThrowTerminatingError(e);
             }
         }
