@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Data;
 using System.Management.Automation;
 using System.Management.Automation.Language;
@@ -84,8 +85,10 @@ namespace it.dorsarel.ps.mysql
                     if (item.GetType() == typeof(ScriptBlock))
                     {
                         // Only the first value the script block returns is used as the statement
-                        // text.
-                        statement = (item as ScriptBlock).Invoke(InputObject)[0].ToString();
+                        // text; a script block that returns nothing for this input runs no statement.
+                        Collection<PSObject> output = (item as ScriptBlock).Invoke(InputObject);
+                        if (output.Count == 0 || output[0] == null) continue;
+                        statement = output[0].ToString();
                     }
                     else if (item.GetType() == typeof(string))
                     {

@@ -10,13 +10,13 @@ namespace it.dorsarel.ps.mysql
     {
         public static DataSet SQLQuery(MySqlConnection Connection, string Query)
         {
-            MySqlCommand cmd = new MySqlCommand
+            using MySqlCommand cmd = new MySqlCommand
             {
                 Connection = Connection,
                 CommandText = Query
             };
 
-            MySqlDataAdapter adapter = new MySqlDataAdapter(cmd);
+            using MySqlDataAdapter adapter = new MySqlDataAdapter(cmd);
             DataSet ds = new DataSet();
 
             adapter.Fill(ds);
