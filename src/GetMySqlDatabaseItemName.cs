@@ -137,7 +137,7 @@ namespace it.dorsarel.ps.mysql
         {
             SelectConnection();
 
-            // Without -AllType, Type must be given; a null array here throws on Length.
+            // Without -AllType, Type must be given.
             ItemType[] types = default;
 
             if (AllType)
@@ -148,6 +148,16 @@ namespace it.dorsarel.ps.mysql
             else
             {
                 types = Type;
+            }
+
+            if (types == null)
+            {
+                ThrowTerminatingError(new ErrorRecord(
+                    exception: new ArgumentException("Give -Type or -AllType"),
+                    errorId: "MySqlNoItemType",
+                    errorCategory: ErrorCategory.InvalidArgument,
+                    targetObject: DatabaseName
+                ));
             }
 
             for (int i = 0; i < types.Length; i++)
