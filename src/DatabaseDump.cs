@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using MySql.Data.MySqlClient;
-using System.Data.Common;
-using System.Linq;
 using System.Text;
 using System.Globalization;
 
-using System.Management.Automation;
 using System.Text.RegularExpressions;
 
 

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using MySql.Data.MySqlClient;
-using System.Data.Common;
 using System.Linq;
 using System.Text;
 
-using System.Management.Automation;
 
 namespace it.dorsarel.ps.mysql
 {

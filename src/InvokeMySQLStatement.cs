@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Management.Automation;
-using System.Management.Automation.Language;
 using MySql.Data.MySqlClient;
 
 namespace it.dorsarel.ps.mysql

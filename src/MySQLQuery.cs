@@ -1,6 +1,3 @@
-using System.Management.Automation;
-using System.Diagnostics.Tracing;
-using MySql.Data.Common;
 using MySql.Data.MySqlClient;
 using System.Data;
 

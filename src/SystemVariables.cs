@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Management.Automation;
-using System.Diagnostics.Tracing;
-using MySql.Data.Common;
 using MySql.Data.MySqlClient;
 using System.Data;
 

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using MySql.Data.MySqlClient;
-using System.Data.Common;
 
-using System.Management.Automation;
 
 namespace it.dorsarel.ps.mysql
 {
