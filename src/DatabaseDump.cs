@@ -277,33 +277,33 @@ namespace it.dorsarel.ps.mysql
                             if (columnType == typeof(bool) || columnType == typeof(sbyte) || columnType == typeof(byte) || columnType == typeof(short) || columnType == typeof(int) || columnType == typeof(long) ||
                                 columnType == typeof(ushort) || columnType == typeof(uint) || columnType == typeof(ulong))
                             {
-                                data = $"{row.ItemArray[column].ToString()}";
+                                data = row.ItemArray[column].ToString();
                             }
                             else if (columnType == typeof(decimal))
                             {
-                                data = $"{((decimal)(row.ItemArray[column])).ToString(CultureInfo.GetCultureInfo("en-US"))}";
+                                data = ((decimal)row.ItemArray[column]).ToString(CultureInfo.GetCultureInfo("en-US"));
                             }
                             else if (columnType == typeof(float))
                             {
-                                data = $"{((float)(row.ItemArray[column])).ToString(CultureInfo.GetCultureInfo("en-US"))}";
+                                data = ((float)row.ItemArray[column]).ToString(CultureInfo.GetCultureInfo("en-US"));
                             }
-                            else if (columnType == typeof(double) || columnType == typeof(float))
+                            else if (columnType == typeof(double))
                             {
-                                data = $"{((double)(row.ItemArray[column])).ToString(CultureInfo.GetCultureInfo("en-US"))}";
+                                data = ((double)row.ItemArray[column]).ToString(CultureInfo.GetCultureInfo("en-US"));
                             }
                             else if (columnType == typeof(DateTime))
                             {
-                                data = $"'{((DateTime)(row.ItemArray[column])).ToString("yyyy-MM-dd HH:mm:ss.FFFFFF", CultureInfo.InvariantCulture)}'";
+                                data = $"'{((DateTime)row.ItemArray[column]).ToString("yyyy-MM-dd HH:mm:ss.FFFFFF", CultureInfo.InvariantCulture)}'";
                             }
                             else if (columnType == typeof(TimeSpan))
                             {
                                 // TIME runs past 24 hours: written as hours, not .NET's d.hh:mm:ss.
-                                TimeSpan time = (TimeSpan)(row.ItemArray[column]);
+                                TimeSpan time = (TimeSpan)row.ItemArray[column];
                                 data = $"'{(time < TimeSpan.Zero ? "-" : "")}{(long)Math.Abs(time.TotalHours)}:{time:mm\\:ss\\.ffffff}'";
                             }
                             else if (columnType == typeof(byte[]))
                             {
-                                data = $"X'{BitConverter.ToString((byte[])(row.ItemArray[column])).Replace("-", String.Empty)}'";
+                                data = $"X'{BitConverter.ToString((byte[])row.ItemArray[column]).Replace("-", String.Empty)}'";
                             }
                             else
                             {
@@ -331,11 +331,11 @@ namespace it.dorsarel.ps.mysql
                     if (rowCounter == dataSet.Tables[0].Rows.Count - 1)
                     {
                         // last
-                        InsertContent.AppendLine($"{currentRowContent.ToString()}");
+                        InsertContent.AppendLine(currentRowContent.ToString());
                     }
                     else
                     {
-                        InsertContent.AppendLine($"{currentRowContent.ToString()},");
+                        InsertContent.AppendLine($"{currentRowContent},");
                     }
 
                     rowCounter++;
