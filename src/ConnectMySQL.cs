@@ -118,7 +118,7 @@ namespace it.dorsarel.ps.mysql
 
                     // Zero dates such as 0000-00-00 are returned as DateTime.MinValue rather than
                     // failing conversion when rows are read.
-                    stringBuilder.Append(string.Format("Convert Zero Datetime=True;"));
+                    stringBuilder.Append("Convert Zero Datetime=True;");
 
                     connectionString = stringBuilder.ToString();
                     stringBuilder.Clear();

@@ -169,7 +169,7 @@ namespace it.dorsarel.ps.mysql
                 // during one.
                 if (Stopping)
                 {
-                    base.WriteVerbose($"Operation canceled");
+                    base.WriteVerbose("Operation canceled");
                     break;
                 }
             }

@@ -59,7 +59,7 @@ namespace it.dorsarel.ps.mysql
             }
 
             query.Append(users);
-            return (Users(connection, query.ToString()));
+            return Users(connection, query.ToString());
         }
 
         void DumpUserStatements(MySqlConnection connection, List<UserHost> users)

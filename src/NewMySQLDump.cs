@@ -154,7 +154,7 @@ namespace it.dorsarel.ps.mysql
                 new GrantDump(internalConnection, SkipCreateUsers) :
                 new GrantDump(internalConnection, User, SkipCreateUsers);
 
-            script.AppendLine(grantDump.Script); ;
+            script.AppendLine(grantDump.Script);
         }
         /// <summary>
         /// "*" alone means every database except system schemas; one other name or a list dumps

@@ -31,7 +31,7 @@ namespace it.dorsarel.ps.mysql
 
         public override object Transform(EngineIntrinsics engineIntrinsics, object inputData)
         {
-            if ((inputData is object[]) == false)
+            if (!(inputData is object[]))
                 return RemoveAlias(inputData);
             else
                 return RemoveAlias(inputData as object[]);
