@@ -97,19 +97,19 @@ namespace it.dorsarel.ps.mysql
         }
         private void DumpViews()
         {
-            String[] view = DatabaseObjectNames.GetNames(this.currentConnection, $"SELECT TABLE_NAME FROM INFORMATION_SCHEMA.VIEWS WHERE TABLE_SCHEMA = '{MySqlHelper.EscapeString(DatabaseName)}'", DatabaseObjectNames.ObjectNameKind.table);
+            String[] views = DatabaseObjectNames.GetNames(this.currentConnection, $"SELECT TABLE_NAME FROM INFORMATION_SCHEMA.VIEWS WHERE TABLE_SCHEMA = '{MySqlHelper.EscapeString(DatabaseName)}'", DatabaseObjectNames.ObjectNameKind.table);
 
-            for (int i = 0; i < view.Length; i++)
+            for (int i = 0; i < views.Length; i++)
             {
                 try
                 {
-                    this.ViewStatements.Add(new CreateViewStatement(this.currentConnection, view[i], $"SHOW CREATE VIEW {QuoteName(DatabaseName)}.{QuoteName(view[i])}"));
+                    this.ViewStatements.Add(new CreateViewStatement(this.currentConnection, views[i], $"SHOW CREATE VIEW {QuoteName(DatabaseName)}.{QuoteName(views[i])}"));
                 }
                 catch (Exception ex)
                 {
                     if (logException != null)
                     {
-                        logException.Invoke(new Exception($"Exception {ex.Message} during dump view: {view[i]}"));
+                        logException.Invoke(new Exception($"Exception {ex.Message} during dump view: {views[i]}"));
                     }
                 }
             }

@@ -52,10 +52,10 @@ namespace it.dorsarel.ps.mysql
 
             StringBuilder users = new StringBuilder();
 
-            for (int column = 0; column < userNames.Count(); column++)
+            for (int i = 0; i < userNames.Count(); i++)
             {
-                string userName = MySqlHelper.EscapeString(userNames[column]);
-                users.Append(column != userNames.Count() - 1 ? $"(user='{userName}') or " : $"(user='{userName}')");
+                string userName = MySqlHelper.EscapeString(userNames[i]);
+                users.Append(i != userNames.Count() - 1 ? $"(user='{userName}') or " : $"(user='{userName}')");
             }
 
             query.Append(users);
