@@ -68,7 +68,7 @@ namespace it.dorsarel.ps.mysql
 
             foreach (var item in users)
             {
-                query = $"SHOW CREATE USER `{item.User.Replace("`", "``")}`@`{item.Host.Replace("`", "``")}`";
+                query = $"SHOW CREATE USER {DatabaseDump.QuoteName(item.User)}@{DatabaseDump.QuoteName(item.Host)}";
 
                 DataSet dataSet = MySQLQuery.SQLQuery(connection, query);
 
@@ -86,7 +86,7 @@ namespace it.dorsarel.ps.mysql
 
             foreach (var item in users)
             {
-                query = $"SHOW GRANTS FOR `{item.User.Replace("`", "``")}`@`{item.Host.Replace("`", "``")}`";
+                query = $"SHOW GRANTS FOR {DatabaseDump.QuoteName(item.User)}@{DatabaseDump.QuoteName(item.Host)}";
 
                 DataSet dataSet = MySQLQuery.SQLQuery(connection, query);
 
